@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace WlzActivityAssistant
+{
+    public partial class App : Application
+    {
+    }
+}
