@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using WlzActivityAssistant.Core.Model;
 using WlzActivityAssistant.Core.Service;
@@ -60,6 +61,19 @@ namespace WlzActivityAssistant.Tests
             Assert.Equal(new int?[] { 12345678, null, null }, rules.Select(f => f.AgbCode));
             Assert.Equal(new[] { true, false, false }, rules.Select(f => f.Remove));
             Assert.Equal(new DateTime?[] { new DateTime(2018, 12, 31), null, null }, rules.Select(f => f.Einddatum));
+        }
+
+        [Fact]
+        public void Parse_ReadsTheWrittenDayMonthYearDates_AlsoUnderAMonthFirstCulture()
+        {
+            var zorgprofielen = TestEnvironment.Zorgprofielen();
+            var prestatieLookup = TestEnvironment.PrestatieLookup();
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+
+            var rule = new ImportReader(TestEnvironment.TempFile("A;5;H300;01-04-2018;31-12-2018;1"), zorgprofielen, prestatieLookup)
+                .Parse().Single().Financieringen.Single();
+
+            Assert.Equal((new DateTime(2018, 4, 1), (DateTime?)new DateTime(2018, 12, 31)), (rule.Begindatum, rule.Einddatum));
         }
     }
 }

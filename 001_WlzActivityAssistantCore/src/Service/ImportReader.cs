@@ -41,13 +41,13 @@ namespace WlzActivityAssistant.Core.Service
                 if (PrestatieLookup[zorgprofiel].All(p => p.Code != product))
                     continue;
 
-                //Read dates
-                if (!DateTime.TryParse(line[3], CultureInfo.CurrentCulture, DateTimeStyles.None, out var begindatum))
+                //Read dates, as the writer writes them (dd-MM-yyyy), whatever the machine's culture
+                if (!DateTime.TryParse(line[3], CultureInfo.GetCultureInfo("nl-NL"), DateTimeStyles.None, out var begindatum))
                     continue;
 
                 DateTime? einddatum = null;
                 // An empty or unreadable end date means open-ended rather than rejecting the line.
-                if (DateTime.TryParse(line[4], CultureInfo.CurrentCulture, DateTimeStyles.None, out var d))
+                if (DateTime.TryParse(line[4], CultureInfo.GetCultureInfo("nl-NL"), DateTimeStyles.None, out var d))
                     einddatum = d;
 
                 // Comparison with a null end date is false, so open-ended rules always pass.
