@@ -39,10 +39,10 @@ namespace WlzActivityAssistant.Service
                 if (row.Length < 9 || string.IsNullOrEmpty(row[4]) || !_allowedTimeUnits.Contains(row[5].Trim()))
                     continue;
 
-                var validFrom = string.IsNullOrEmpty(row[8]) ? (DateTime?)null : DateTime.Parse(row[8], CultureInfo.CurrentCulture);
-                // Rows with no start date are always kept; only a date before the cutoff drops a
+                var endDate = string.IsNullOrEmpty(row[8]) ? (DateTime?)null : DateTime.Parse(row[8], CultureInfo.CurrentCulture);
+                // Rows with no end date are always kept; only an end date before the cutoff drops a
                 // row.
-                if (validFrom != null && validFrom < _sampleDate)
+                if (endDate != null && endDate < _sampleDate)
                     continue;
 
                 var code = row[2];

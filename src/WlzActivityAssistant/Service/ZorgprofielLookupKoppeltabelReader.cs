@@ -45,8 +45,8 @@ namespace WlzActivityAssistant.Service
                 // Parsed with the current culture, so the same file can read differently on
                 // machines with other date settings; an unparseable date throws and stops the
                 // whole read.
-                var validFrom = string.IsNullOrEmpty(row[8]) ? (DateTime?)null : DateTime.Parse(row[8], CultureInfo.CurrentCulture);
-                if (validFrom != null && validFrom < _sampleDate)
+                var endDate = string.IsNullOrEmpty(row[8]) ? (DateTime?)null : DateTime.Parse(row[8], CultureInfo.CurrentCulture);
+                if (endDate != null && endDate < _sampleDate)
                     continue;
 
                 var code = row[2];
