@@ -9,7 +9,7 @@ namespace WlzActivityAssistant.Core.Model
     /// </summary>
     public class Financiering : ViewModelBase, IEquatable<Financiering>
     {
-        private System.DateTime _begindatum;
+        private DateTime _begindatum;
         private DateTime? _einddatum;
         private Prestatie _prestatie;
         private int _prioriteit;

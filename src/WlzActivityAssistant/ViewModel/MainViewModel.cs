@@ -10,7 +10,6 @@ using WlzActivityAssistant.Core.Model;
 using WlzActivityAssistant.Core.Service;
 using WlzActivityAssistant.Core.ViewModel;
 using WlzActivityAssistant.Service;
-using Uursoort = WlzActivityAssistant.Core.Model.Uursoort;
 
 namespace WlzActivityAssistant.ViewModel
 {
@@ -84,7 +83,7 @@ namespace WlzActivityAssistant.ViewModel
 
             // The mapping table lists a service once per care profile, so it is reduced to one
             // entry per code and sorted by code.
-            Prestaties = PrestatieLookup.SelectMany(pl => pl.Select(p => p)).DistinctBy(p => p.Code).Select(p => p).OrderBy(p => p.Code).ToList();
+            Prestaties = PrestatieLookup.SelectMany(pl => pl).DistinctBy(p => p.Code).OrderBy(p => p.Code).ToList();
 
             Uursoorten = new SortableObservableCollection<Uursoort>();
             CurrentBeginDate = new DateTime(2018, 4, 1);
