@@ -60,12 +60,12 @@ namespace WlzActivityAssistant.Core.Service
 
                 //Read optional fields
                 var agbCode = default(int?);
-                if (line.Length >= 7 && int.TryParse(line[6], out int r))
-                    agbCode = r;
+                if (line.Length >= 7 && int.TryParse(line[6], out int parsedAgbCode))
+                    agbCode = parsedAgbCode;
 
                 var remove = false;
-                if (line.Length >= 8 && int.TryParse(line[7], out int s))
-                    remove = s != 0;
+                if (line.Length >= 8 && int.TryParse(line[7], out int removeFlag))
+                    remove = removeFlag != 0;
 
                 //Add new item
                 uursoort.Financieringen.Add(new Financiering(
